@@ -8,7 +8,7 @@ using Eval = System.Func<System.Collections.Generic.IDictionary<string, object>,
 
 namespace SqlServerStandIn
 {
-    /// <summary>A statement or call received: arguments are strings, numbers or null.</summary>
+    /// <summary>A statement or call received: arguments are strings, numbers or null, a table's rows a list of object[].</summary>
     public class Received
     {
         public string Text;
@@ -59,7 +59,8 @@ namespace SqlServerStandIn
         public void Batch(string sql, IDictionary<string, object> parameters, Answer answer)
         {
             var call = new Received { Text = sql };
-            try
+            if (parameters != null) call.Arguments.AddRange(parameters.Values);
+            Run(call, answer, () =>
             {
                 var query = new Query(sql, parameters);
                 if (query.Is("EXECUTE") || query.Is("EXEC"))
@@ -77,6 +78,17 @@ namespace SqlServerStandIn
                     query.Expect("SELECT");
                     Select(query, answer);
                 }
+            });
+        }
+
+        /// <summary>A procedure called by RPC.</summary>
+        public void Call(Received call, Answer answer) => Run(call, answer, () => Execute(call, answer));
+
+        void Run(Received call, Answer answer, Action work)
+        {
+            try
+            {
+                work();
             }
             catch (StandInError e)
             {
@@ -84,18 +96,13 @@ namespace SqlServerStandIn
             }
             finally
             {
-                Record(call);
+                lock (received) received.Add(call);
+                OnReceived?.Invoke(call);
             }
         }
 
-        public void Record(Received call)
-        {
-            lock (received) received.Add(call);
-            OnReceived?.Invoke(call);
-        }
-
         /// <summary>A procedure's Msg rows for its first argument.</summary>
-        public void Execute(Received call, Answer answer)
+        void Execute(Received call, Answer answer)
         {
             if (!procedures.TryGetValue(call.Procedure, out var messages))
             {

@@ -67,6 +67,10 @@ namespace SqlServerStandIn
                             int headers = BitConverter.ToInt32(message, 0);
                             Database.Batch(Encoding.Unicode.GetString(message, headers, message.Length - headers), null, answer);
                         }
+                        else if (type == 0x03)
+                        {
+                            Rpc(new Reader(message, BitConverter.ToInt32(message, 0)), answer);
+                        }
                         else
                         {
                             return;
@@ -76,6 +80,85 @@ namespace SqlServerStandIn
                 }
                 catch (IOException) { }
             }
+        }
+
+        /// <summary>A call of a procedure by name, or of sp_executesql (procedure id 10) with a statement.</summary>
+        void Rpc(Reader r, Answer answer)
+        {
+            int length = r.UShort();
+            string name = length != 0xFFFF ? r.Ucs2(length) : r.UShort() == 10 ? "sp_executesql" : "";
+            r.UShort();
+            var names = new List<string>();
+            var values = new List<object>();
+            try
+            {
+                while (!r.End)
+                {
+                    names.Add(r.BVarchar());
+                    r.Byte();
+                    values.Add(TypeInfo(r)());
+                }
+            }
+            catch (StandInError e)
+            {
+                answer.Error(e.Number, e.Message);
+                return;
+            }
+            if (name == "sp_executesql")
+            {
+                var parameters = names.Skip(2).Zip(values.Skip(2)).ToDictionary(p => p.First, p => p.Second, StringComparer.OrdinalIgnoreCase);
+                Database.Batch((string)values[0], parameters, answer);
+                return;
+            }
+            string text = "EXECUTE " + name + " " + string.Join(",", names.Zip(values, (n, v) => n + "=" + Literal(v)));
+            Database.Call(new Received { Text = text, Procedure = name, Arguments = values }, answer);
+        }
+
+        static string Literal(object value) => value switch
+        {
+            null => "NULL",
+            string s => "'" + s.Replace("'", "''") + "'",
+            List<object[]> rows => "(" + rows.Count + " rows)",
+            _ => GearsDatabase.Text(value),
+        };
+
+        /// <summary>Reads a parameter's TYPE_INFO, and returns the reader of its value.</summary>
+        static Func<object> TypeInfo(Reader r)
+        {
+            byte type = r.Byte();
+            if (type == 0x26)
+            {
+                r.Byte();
+                return () => r.Byte() switch { 0 => null, 1 => (long)r.Byte(), 2 => (long)BitConverter.ToInt16(r.Bytes(2)), 4 => (long)BitConverter.ToInt32(r.Bytes(4)), _ => BitConverter.ToInt64(r.Bytes(8)) };
+            }
+            if (type == 0xE7)
+            {
+                int max = r.UShort();
+                r.Bytes(5);
+                if (max == 0xFFFF) return () => r.Plp() is byte[] plp ? Encoding.Unicode.GetString(plp) : null;
+                return () => r.UShort() is int n && n != 0xFFFF ? Encoding.Unicode.GetString(r.Bytes(n)) : null;
+            }
+            if (type == 0xF3)
+            {
+                // a table-valued parameter: its type name, its columns, then rows up to the end token
+                r.BVarchar(); r.BVarchar(); r.BVarchar();
+                int count = r.UShort();
+                var columns = new List<Func<object>>();
+                for (int i = 0; count != 0xFFFF && i < count; i++)
+                {
+                    r.Bytes(6);
+                    columns.Add(TypeInfo(r));
+                    r.BVarchar();
+                }
+                if (r.Byte() != 0) throw new StandInError(8000, "The stand-in reads no ordering of a table-valued parameter.");
+                return () =>
+                {
+                    var rows = new List<object[]>();
+                    while (r.Byte() == 0x01) rows.Add(columns.Select(c => c()).ToArray());
+                    return rows;
+                };
+            }
+            throw new StandInError(8000, "The stand-in reads no parameter of type 0x" + type.ToString("X2") + ".");
         }
 
         /// <summary>One message: its packets up to the one with the end-of-message bit.</summary>
@@ -189,6 +272,41 @@ namespace SqlServerStandIn
             buffer.Position = at;
             w.Write((ushort)(end - at - 2));
             buffer.Position = end;
+        }
+    }
+
+    /// <summary>Reads a request's fields in order.</summary>
+    class Reader
+    {
+        readonly byte[] bytes;
+        int at;
+
+        public Reader(byte[] bytes, int at) { this.bytes = bytes; this.at = at; }
+
+        public bool End => at >= bytes.Length;
+
+        public byte Byte() => Bytes(1)[0];
+
+        public int UShort() => BitConverter.ToUInt16(Bytes(2));
+
+        public byte[] Bytes(int n)
+        {
+            if (at + n > bytes.Length) throw new StandInError(8000, "The request ends too soon.");
+            at += n;
+            return bytes[(at - n)..at];
+        }
+
+        public string Ucs2(int chars) => Encoding.Unicode.GetString(Bytes(2 * chars));
+
+        public string BVarchar() => Ucs2(Byte());
+
+        /// <summary>A PLP value: its total length, then chunks up to an empty one; null where the length is all ones.</summary>
+        public byte[] Plp()
+        {
+            if (BitConverter.ToUInt64(Bytes(8)) == ulong.MaxValue) return null;
+            var value = new MemoryStream();
+            for (int n; (n = BitConverter.ToInt32(Bytes(4))) != 0;) value.Write(Bytes(n));
+            return value.ToArray();
         }
     }
 }
