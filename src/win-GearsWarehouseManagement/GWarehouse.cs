@@ -1475,7 +1475,7 @@ namespace GearsWarehouseManagement
 
                 }
             }
-            return Msg;
+            return sErr + Msg;
 
 
         }
@@ -1654,7 +1654,7 @@ namespace GearsWarehouseManagement
 
                 }
             }
-            return Msg;
+            return sErr + Msg;
 
 
         }
@@ -1765,7 +1765,7 @@ namespace GearsWarehouseManagement
 
                 }
             }
-            return Msg;
+            return sErr + Msg;
 
 
         }
@@ -1997,7 +1997,7 @@ namespace GearsWarehouseManagement
                     Msg = Msg + "\n" + ex.Message;
                 }
             }
-            return Msg;
+            return sErr + Msg;
         }
 
         public static string TagBillGenerated_Billing(GearsParameter gp) //for billings

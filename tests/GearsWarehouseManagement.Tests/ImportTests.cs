@@ -78,12 +78,15 @@ namespace GearsWarehouseManagement.Tests
         }
 
         [Fact]
-        public void EmptySheetsSendNothingAndAnUnreachableServerIsReported()
+        public void MissingArgumentsAreReportedAndSendNothingAndAnUnreachableServerIsReported()
         {
+            string n = Environment.NewLine;
             int mark = Database.Received.Count;
-            Assert.Equal("", W.ImportExcel("IB-0001", "WMSINB", Sheet(3)));
-            Assert.Equal("", W.ImportExcelOIS("XLS-7", "OIS", Sheet(6)));
-            Assert.Equal("", W.OpenFunction("PL-0001", Sheet(2)));
+            Assert.Equal("Parameter Docnumber Code must be supplied!" + n + "Parameter TransType Code must be supplied!" + n + " data table must not be empty!" + n,
+                W.ImportExcel("", "", Sheet(3)));
+            Assert.Equal("Parameter TransType Code must be supplied!" + n + " data table must not be empty!" + n, W.ImportExcelOIS("XLS-7", "", Sheet(6)));
+            Assert.Equal(" data table must not be empty!" + n, W.OpenFunction("PL-0001", Sheet(2)));
+            Assert.Equal(" data table must not be empty!" + n, W.OpenFunctionVR("PL-0001", Sheet(1)));
             Assert.Equal(mark, Database.Received.Count);
 
             W._connectionString = "Data Source=127.0.0.1,1;Connect Timeout=1;Encrypt=False";
