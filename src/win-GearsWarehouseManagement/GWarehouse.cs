@@ -727,22 +727,22 @@ namespace GearsWarehouseManagement
 
             if (string.IsNullOrEmpty(sErr))
             {
-                string disPutawayStrategy = "";
+                string sPutAwayStrategy = "";
                 DataTable odt1 = GearsLibrary.Gears.RetriveData2("select PutAwayStrategy from wms.Inbound where docnumber = '" + SqlText(gp._DocNo) + "' and (PutAwayStrategy != '' and PutAwayStrategy is not null)", gp._Connection);
                 foreach (DataRow odr1 in odt1.Rows)
                 {
-                    disPutawayStrategy = odr1[0].ToString();
+                    sPutAwayStrategy = odr1[0].ToString();
 
                 }
 
-                if (string.IsNullOrEmpty(disPutawayStrategy))
+                if (string.IsNullOrEmpty(sPutAwayStrategy))
                 {
                     sErr = Environment.NewLine + "Check if the document had a complete putaway details!";
                 }
 
                 else
                 {
-                    string sSql = "EXECUTE sp_submit_PutAway '" + SqlText(gp._DocNo) + "','" + SqlText(disPutawayStrategy) + "','" + SqlText(gp._UserId) + "','" + gp._Factor + "','" + SqlText(gp._TransType) + "'";
+                    string sSql = "EXECUTE sp_submit_PutAway '" + SqlText(gp._DocNo) + "','" + SqlText(sPutAwayStrategy) + "','" + SqlText(gp._UserId) + "','" + gp._Factor + "','" + SqlText(gp._TransType) + "'";
                     DataTable odt = GearsLibrary.Gears.RetriveData2(sSql, gp._Connection);
                     if (odt.Rows.Count > 2)
                     {
