@@ -1251,8 +1251,7 @@ namespace GearsWarehouseManagement
             {
                 string sSql;
                 sSql = "Select WarehouseCode,PlantCode from WMS.Picklist where Docnumber = '" + SqlText(gp._DocNo) + "'";
-                DataTable dtt = new DataTable();
-                dtt = GearsLibrary.Gears.RetriveData2(sSql, gp._Connection);
+                DataTable dtt = GearsLibrary.Gears.RetriveData2(sSql, gp._Connection);
 
 
                 if (string.IsNullOrEmpty(sErr))
@@ -1930,8 +1929,7 @@ namespace GearsWarehouseManagement
 
             if (string.IsNullOrEmpty(sErr))
             {
-                int oCols; 
-                oCols = CP.Columns.Count;
+                int oCols = CP.Columns.Count;
                 try
                 {
                     using (SqlConnection conn = new SqlConnection(ConnectionString()))
@@ -1962,7 +1960,7 @@ namespace GearsWarehouseManagement
                                     cmd.Parameters.Add(new SqlParameter("@C3", dr1[2].ToString()));
                                     cmd.Parameters.Add(new SqlParameter("@C4", dr1[3].ToString()));
                                     cmd.Parameters.Add(new SqlParameter("@C5", dr1[4].ToString()));
-                                    cmd.Parameters.Add(new SqlParameter("@C6", CP.Columns[i].ColumnName.ToString()));
+                                    cmd.Parameters.Add(new SqlParameter("@C6", CP.Columns[i].ColumnName));
                                     cmd.Parameters.Add(new SqlParameter("@C7", qty));
                                     SqlDataReader odr = cmd.ExecuteReader();
                                     DataTable oDt = new DataTable();
