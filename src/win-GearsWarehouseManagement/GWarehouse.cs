@@ -947,7 +947,7 @@ namespace GearsWarehouseManagement
 
             try
             {
-                SmtpClient smtp = new SmtpClient(SysServer, SysPort);
+                using SmtpClient smtp = new SmtpClient(SysServer, SysPort);
                 smtp.Credentials = new NetworkCredential(SysEmail, SysPass);
                 smtp.EnableSsl = true;
                 smtp.Send(SysEmail, FreshdeskAddress, strSubject, strBody);

@@ -57,6 +57,8 @@ namespace GearsWarehouseManagement.Tests
                     .Endpoint(e => e.Endpoint(new IPEndPoint(IPAddress.Loopback, 2525)).Certificate(certificate).AuthenticationRequired(true))
                     .Build();
                 var server = new SmtpServer.SmtpServer(options, services);
+                var ended = new SemaphoreSlim(0);
+                server.SessionCompleted += (sender, e) => ended.Release();
                 Task running = server.StartAsync(CancellationToken.None);
 
                 Assert.Equal("", W.DoSendEmail(Doc("PL-0001"), "PL-0001"));
@@ -67,6 +69,7 @@ namespace GearsWarehouseManagement.Tests
                 Assert.Equal("support@helpdesk.example", mail.Message.To.Mailboxes.Single().Address);
                 Assert.Equal("PL:(PL-0001) Auto Charge (System Issue)", mail.Message.Subject);
                 Assert.Contains("Picklist Number : PL-0001", mail.Message.TextBody);
+                Assert.True(await ended.WaitAsync(TimeSpan.FromSeconds(5)), "the mail connection is still open after the call");
 
                 Assert.Equal("", W.DoSendEmail(Doc("PL-0002"), "PL-0002"));
                 Assert.Single(mailbox.Mails);
