@@ -1971,7 +1971,7 @@ namespace GearsWarehouseManagement
                                     {
                                         if (!string.IsNullOrEmpty(odtrow[0].ToString()))
                                         {
-                                            Msg = Msg + "\n" + Docnumber + ": " + odtrow[0];
+                                            Msg = Msg + "\n" + newDocnumber + ": " + odtrow[0];
                                         }
                                     }
 

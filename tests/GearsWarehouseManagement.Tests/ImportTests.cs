@@ -54,7 +54,7 @@ namespace GearsWarehouseManagement.Tests
             sheet.Rows.Add("CUS-02", "ST-'02", "NCR", "R2", "", DBNull.Value, 3);
             int mark = Database.Received.Count;
 
-            Assert.Equal("\nXLS-7: Line added to OIS000042.\nXLS-7: Line added to OIS000042.", W.ImportExcelOIS("XLS-7", "OIS", sheet));
+            Assert.Equal("\nOIS000042: Line added to OIS000042.\nOIS000042: Line added to OIS000042.", W.ImportExcelOIS("XLS-7", "OIS", sheet));
             const string next = "SELECT Prefix + REPLICATE('0', Serieswidth - LEN(Seriesnumber)) + CAST(Seriesnumber + 1 AS VARCHAR) FROM IT.DocNumberSettings where Module = @Module AND ISNULL(IsDefault,0) = 1";
             Assert.Equal(new[]
             {
